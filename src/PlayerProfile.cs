@@ -23,6 +23,7 @@ public class PlayerProfile : MonoBehaviour
     [SerializeField] private TMP_Text lowerXPText;
     [SerializeField] private TMP_Text upperXPText;
     public Image XPBar;  // This is the XP bar UI element (Image)
+    [SerializeField] private RawImage ProfileImage;
 
     public static PlayerProfile instance;
 
@@ -108,6 +109,7 @@ public class PlayerProfile : MonoBehaviour
 
     private void SetProfileImage(Texture2D texture)
     {
+        ProfileImage.texture = texture;
     }
 
     public void Clicked_Profile()

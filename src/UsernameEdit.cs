@@ -41,7 +41,7 @@ public class UsernameEdit : MonoBehaviour
     private void SaveUsername(string newUsername)
     {
         // Save the new username in PlayerPrefs
-        PlayerPrefs.SetString("Username", newUsername);
+        PlayerPrefs.SetString("UserName", newUsername);
         PlayerPrefs.Save();
 
         // Update the text field and hide the input field

@@ -1,0 +1,7 @@
+public enum CarClass
+{
+    C,
+    B,
+    A,
+    S
+}
