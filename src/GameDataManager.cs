@@ -44,7 +44,7 @@ public class GameDataManager : MonoBehaviour
 
     public void PlayerDataUpdate()
     {
-        StartCoroutine(Cor_PlayerData());
+        StartCoroutine(Cor_ServerGet(Link.Link_PlayerData(), "Player data", SetPlayerData));
     }
 
     public void UpdateProfile()
@@ -59,7 +59,7 @@ public class GameDataManager : MonoBehaviour
 
     public void CarAsNFTGarage()
     {
-        StartCoroutine(Cor_OwnedCars());
+        StartCoroutine(Cor_ServerGet(Link.Link_OwnedCars(), "Owned cars", SetOwnedCars));
     }
 
     public void DownloadProfileImage(string url)
@@ -67,38 +67,15 @@ public class GameDataManager : MonoBehaviour
         StartCoroutine(Cor_DownloadProfileImage(url));
     }
 
-    private UnityWebRequest AuthorizedGet(string url)
+    private void SetPlayerData(string json)
     {
-        UnityWebRequest webRequest = UnityWebRequest.Get(url);
-        webRequest.SetRequestHeader("Authorization", "Bearer " + DataHolder.access_token);
-        return webRequest;
-    }
-
-    IEnumerator Cor_PlayerData()
-    {
-        UnityWebRequest webRequest = AuthorizedGet(Link.Link_PlayerData());
-        yield return webRequest.SendWebRequest();
-
-        if (webRequest.result != UnityWebRequest.Result.Success)
-        {
-            Debug.LogError("Player data not loaded: " + webRequest.error);
-            yield break;
-        }
-        DataHolder.data = JsonConvert.DeserializeObject<PlayerData>(webRequest.downloadHandler.text);
+        DataHolder.data = JsonConvert.DeserializeObject<PlayerData>(json);
         Debug.Log("Player data loaded: " + DataHolder.data.username);
     }
 
-    IEnumerator Cor_OwnedCars()
+    private void SetOwnedCars(string json)
     {
-        UnityWebRequest webRequest = AuthorizedGet(Link.Link_OwnedCars());
-        yield return webRequest.SendWebRequest();
-
-        if (webRequest.result != UnityWebRequest.Result.Success)
-        {
-            Debug.LogError("Owned cars not loaded: " + webRequest.error);
-            yield break;
-        }
-        int[] ownedCarIds = JsonConvert.DeserializeObject<int[]>(webRequest.downloadHandler.text);
+        int[] ownedCarIds = JsonConvert.DeserializeObject<int[]>(json);
         foreach (Car car in SpawnManager.Instance.GetPlayerCars(true))
         {
             car.IsOwned = Array.IndexOf(ownedCarIds, car.carId) >= 0;
@@ -107,6 +84,20 @@ public class GameDataManager : MonoBehaviour
 
         CarDataLoaded = true;
         RefreshUI();
+    }
+
+    IEnumerator Cor_ServerGet(string url, string what, Action<string> onLoaded)
+    {
+        UnityWebRequest webRequest = UnityWebRequest.Get(url);
+        webRequest.SetRequestHeader("Authorization", "Bearer " + DataHolder.access_token);
+        yield return webRequest.SendWebRequest();
+
+        if (webRequest.result != UnityWebRequest.Result.Success)
+        {
+            Debug.LogError(what + " not loaded: " + webRequest.error);
+            yield break;
+        }
+        onLoaded(webRequest.downloadHandler.text);
     }
 
     IEnumerator Cor_DownloadProfileImage(string url)

@@ -9,7 +9,7 @@ namespace UnityEngine.Networking;
 
 public class UnityWebRequest
 {
-    public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+    public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
     private static readonly HttpClient client = new HttpClient();
     private readonly HttpRequestMessage message;
