@@ -23,10 +23,11 @@ public class ProfileTests
     [Fact]
     public void TabsSwitchAndTheProfileTabShowsWhenTheScreenReopens()
     {
-        var steps = Steps("profile", Players, "alice-token", "inbox", "exit", "reopen");
+        var steps = Steps("profile", Players, "alice-token", "inbox", "profile", "inbox", "exit", "reopen");
         Shows(steps[1], "ProfileTab (hidden)", "InboxTab: ");
-        Shows(steps[2], "PlayerProfile (hidden)");
-        Shows(steps[3], "  ProfileTab: ", "InboxTab (hidden)");
+        Shows(steps[2], "  ProfileTab: ", "InboxTab (hidden)");
+        Shows(steps[4], "PlayerProfile (hidden)");
+        Shows(steps[5], "  ProfileTab: ", "InboxTab (hidden)");
     }
 
     [Fact]
