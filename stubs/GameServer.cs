@@ -1,7 +1,6 @@
 // Stand-in for the game's backend server (it cannot be had here): an HttpListener on 127.0.0.1 serving
 // the players of a JSON file: a player's record and owned cars for their bearer token, the username
 // save, and the pictures that lie beside the file.
-using System;
 using System.IO;
 using System.Linq;
 using System.Net;
