@@ -13,6 +13,7 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+GameServer server = null;
 switch (args.FirstOrDefault())
 {
     case "shop": Shop(); break;
@@ -87,7 +88,7 @@ void Shop()
 // The login scene's part: the token stored, and the player's record loaded from the server.
 GameDataManager GameData()
 {
-    var server = new GameServer(args[1]);
+    server = new GameServer(args[1]);
     PlayerPrefs.SetString("Token", args[2]);
     var gameData = Wire<GameDataManager>(Screen("GameDataManager"), ("Link", new ServerLinks { baseUrl = server.BaseUrl }));
     Engine.RunUntil(() => gameData.DataHolder.data != null, 5);
@@ -120,7 +121,9 @@ void Profile()
         ["profile"] = _ => profile.Clicked_Profile(),
         ["exit"] = _ => exit.onClick.Invoke(),
         ["reopen"] = _ => root.SetActive(true),
-        ["logout"] = _ => { profile.Logout(); Prefs(); },
+        ["offline"] = _ => server.Stop(),
+        // The loaded scene's profile screen starts, as a copy of this one.
+        ["logout"] = _ => { profile.Logout(); Prefs(); UnityEngine.Object.Instantiate(root).SetActive(true); Console.WriteLine("Profile: " + PlayerProfile.instance.gameObject.name); },
         ["rename"] = name =>
         {
             edit.onClick.Invoke();

@@ -36,8 +36,7 @@ public class ClientMatchmaking : MonoBehaviour
 
         TicketStatusResponse status;
 
-        // Polls once per second until results arrive or the ticket status type equals
-        // TicketStatusResponse.
+        // Polls once per second until results arrive or the ticket fails.
         do
         {
             await Task.Delay(1000); // Wait 1 second between polls
@@ -52,7 +51,7 @@ public class ClientMatchmaking : MonoBehaviour
                 return;
             }
         }
-        while (status.Type != typeof(TicketStatusResponse));
+        while (status.Type != typeof(FailedMatchmakingStatus));
 
         Debug.LogError("❌ Matchmaker ticket failed.");
     }
@@ -74,7 +73,7 @@ public class ClientMatchmaking : MonoBehaviour
                 allocation.Key,
                 allocation.ConnectionData,
                 allocation.HostConnectionData,
-                isSecure: true
+                isSecure: false
             );
 
             NetworkManager.Singleton.GetComponent<UnityTransport>().SetRelayServerData(relayServerData);

@@ -88,7 +88,7 @@ public class GameDataManager : MonoBehaviour
 
     IEnumerator Cor_ServerGet(string url, string what, Action<string> onLoaded)
     {
-        UnityWebRequest webRequest = UnityWebRequest.Get(url);
+        using UnityWebRequest webRequest = UnityWebRequest.Get(url);
         webRequest.SetRequestHeader("Authorization", "Bearer " + DataHolder.access_token);
         yield return webRequest.SendWebRequest();
 
@@ -102,7 +102,7 @@ public class GameDataManager : MonoBehaviour
 
     IEnumerator Cor_DownloadProfileImage(string url)
     {
-        UnityWebRequest webRequest = UnityWebRequest.Get(url);
+        using UnityWebRequest webRequest = UnityWebRequest.Get(url);
         yield return webRequest.SendWebRequest();
 
         Texture2D texture = new Texture2D(2, 2);

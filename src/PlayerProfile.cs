@@ -132,8 +132,7 @@ public class PlayerProfile : MonoBehaviour
 
     IEnumerator Cor_SendUserName()
     {
-        // Buttons stay disabled until a successful save re-enables them; the empty-name and
-        // failed-request paths return early and leave them locked.
+        // Buttons stay disabled until the save is refused or answered.
         if (SaveButton != null) SaveButton.interactable = false;
         if (ExitButton != null) ExitButton.interactable = false;
 
@@ -157,14 +156,15 @@ public class PlayerProfile : MonoBehaviour
         if (string.IsNullOrEmpty(userName))
         {
             Debug.LogError("Username is empty!");
+            if (SaveButton != null) SaveButton.interactable = true;
+            if (ExitButton != null) ExitButton.interactable = true;
             yield break;
         }
 
-        UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequest.Post(gameDataManager.Link.Link_SaveProfileImage() + gameDataManager.DataHolder.data._id, form);
+        using UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequest.Post(gameDataManager.Link.Link_SaveProfileImage() + gameDataManager.DataHolder.data._id, form);
         webRequest.SetRequestHeader("Authorization", "Bearer " + gameDataManager.DataHolder.access_token);
         yield return webRequest.SendWebRequest();
-        // The loading screen appears only after the request finishes and is hidden only on
-        // success.
+        // The loading screen appears only after the request finishes.
         LoadingCanvas.Instance.EnableGearLoadingScreen();
 
         if (webRequest.result == UnityEngine.Networking.UnityWebRequest.Result.Success && webRequest.responseCode == 200)
@@ -178,12 +178,12 @@ public class PlayerProfile : MonoBehaviour
             // Optionally wait for UI to update
             yield return new WaitForSeconds(3);
             DisplayPlayerDetails();
-
-            // Re-enable buttons
-            if (SaveButton != null) SaveButton.interactable = true;
-            if (ExitButton != null) ExitButton.interactable = true;
-            LoadingCanvas.Instance.DisableAllLoadingScreens();
         }
+
+        // Re-enable buttons
+        if (SaveButton != null) SaveButton.interactable = true;
+        if (ExitButton != null) ExitButton.interactable = true;
+        LoadingCanvas.Instance.DisableAllLoadingScreens();
     }
 
     public void Logout()
@@ -198,9 +198,10 @@ public class PlayerProfile : MonoBehaviour
 
         // Optionally, you can hide the player profile UI or notify the user that they are logged out.
         gameObject.SetActive(false);
+        Destroy(gameObject);
 
-        // Reloads scene index 0; this object survives the load because of DontDestroyOnLoad, but
-        // it is left inactive.
+        // Reloads scene index 0; this object is destroyed, so a copy in a loaded scene takes its
+        // place.
         SceneManager.LoadScene(0);
 
     }

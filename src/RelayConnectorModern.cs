@@ -51,7 +51,7 @@ public class RelayConnectorModern : MonoBehaviour
                 allocation.Key,
                 allocation.ConnectionData,
                 allocation.ConnectionData,
-                isSecure: true
+                isSecure: false
             );
 
             NetworkManager.Singleton.GetComponent<UnityTransport>().SetRelayServerData(relayServerData);

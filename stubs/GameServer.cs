@@ -30,6 +30,8 @@ public class GameServer
         Task.Run(Serve);
     }
 
+    public void Stop() => listener.Stop();
+
     private async Task Serve()
     {
         while (listener.IsListening)

@@ -31,6 +31,11 @@ namespace Unity.Netcode
 
         public bool StartHost()
         {
+            if (GetComponent<UnityTransport>().RelayData?.IsSecure == true)
+            {
+                Debug.LogError("[Netcode] No secure endpoint on this relay.");
+                return false;
+            }
             IsServer = IsClient = true;
             hosts.Add(this);
             Debug.Log("[Netcode] Host started.");
@@ -42,7 +47,7 @@ namespace Unity.Netcode
         {
             var relay = GetComponent<UnityTransport>().RelayData;
             var host = hosts.FirstOrDefault(h => h != null && h.GetComponent<UnityTransport>().RelayData?.ConnectionData.SequenceEqual(relay.HostConnectionData) == true);
-            if (host == null)
+            if (host == null || relay.IsSecure)
             {
                 Debug.LogError("[Netcode] No host for this relay allocation.");
                 return false;
@@ -99,6 +104,7 @@ namespace Unity.Networking.Transport.Relay
     public class RelayServerData(string host, ushort port, byte[] allocationId, byte[] key, byte[] connectionData, byte[] hostConnectionData, bool isSecure)
     {
         internal readonly byte[] ConnectionData = connectionData, HostConnectionData = hostConnectionData;
+        internal readonly bool IsSecure = isSecure; // the relay's endpoint here is plain UDP, not DTLS
     }
 }
 

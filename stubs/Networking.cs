@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking;
 
-public class UnityWebRequest
+public class UnityWebRequest : IDisposable
 {
     public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
@@ -25,6 +25,7 @@ public class UnityWebRequest
 
     public static UnityWebRequest Get(string uri) => new UnityWebRequest(HttpMethod.Get, uri);
     public static UnityWebRequest Post(string uri, WWWForm form) => new UnityWebRequest(HttpMethod.Post, uri, new FormUrlEncodedContent(form.fields));
+    public void Dispose() => message.Dispose();
     public void SetRequestHeader(string name, string value) => message.Headers.TryAddWithoutValidation(name, value);
     public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation(Task.Run(Send));
 

@@ -115,6 +115,8 @@ namespace Unity.Services.Matchmaker.Models
         public object Value { get; internal set; }
     }
 
+    public class FailedMatchmakingStatus;
+
     public class MatchmakingResults
     {
         public string MatchId { get; internal set; }
@@ -133,7 +135,7 @@ namespace Unity.Services.Matchmaker
         public Task<TicketStatusResponse> GetTicketAsync(string ticketId)
         {
             string joinCode = RelayService.Instance.OpenJoinCode();
-            if (joinCode == null) return Task.FromResult(new TicketStatusResponse { Type = typeof(TicketStatusResponse) });
+            if (joinCode == null) return Task.FromResult(new TicketStatusResponse { Type = typeof(FailedMatchmakingStatus) });
             return Task.FromResult(new TicketStatusResponse { Type = typeof(MatchmakingResults), Value = new MatchmakingResults { MatchId = joinCode } });
         }
     }

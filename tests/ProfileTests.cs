@@ -38,11 +38,12 @@ public class ProfileTests
     }
 
     [Fact]
-    public void AnEmptyNameIsRefusedAndNothingIsSent()
+    public void AnEmptyNameIsRefusedAndAFailedSaveFreesTheScreen()
     {
-        string shown = Steps("profile", Players, "alice-token", "rename:")[1];
-        Shows(shown, "Error: Username is empty!", "SaveButton: disabled");
-        Assert.DoesNotContain("API Called", shown);
+        var steps = Steps("profile", Players, "alice-token", "rename:", "offline", "rename:Al");
+        Shows(steps[1], "Error: Username is empty!", "SaveButton: enabled");
+        Shows(steps[3], "SaveButton: enabled", "GearLoadingScreen (hidden)");
+        Assert.DoesNotContain("API Called", steps[1] + steps[3]);
     }
 
     [Fact]
@@ -50,6 +51,6 @@ public class ProfileTests
     {
         var steps = Steps("profile", Players, "alice-token", "rename:Al", "logout");
         Shows(steps[1], "UserName=Al");
-        Shows(steps[2], "PlayerProfile (hidden)", "PlayerPrefs: \n", "Scene: 0\n");
+        Shows(steps[2], "PlayerProfile (hidden)", "PlayerPrefs: \n", "Profile: PlayerProfile(Clone)", "Scene: 0\n");
     }
 }
