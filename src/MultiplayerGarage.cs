@@ -96,11 +96,11 @@ public class MultiplayerGarage : MonoBehaviour
     {
         if (OwnedCars.Length != 0)
         {
-            Carshorter();
+            FillCarList();
         }
     }
 
-    private void Carshorter()
+    private void FillCarList()
     {
         foreach (Car c in OwnedCars)
         {
