@@ -144,8 +144,7 @@ public class MultiplayerGarage : MonoBehaviour
     {
         // Equivalent to Current / Max, e.g. a top speed of 14.065 against 28.13 gives a fill of
         // 0.5; values above Max fill the bar past 1.
-        float i = ((Current * 100) / Max) * 0.01f;
-        return i;
+        return ((Current * 100) / Max) * 0.01f;
     }
 
     private void GarageStatsUpdate(int i)

@@ -101,7 +101,7 @@ public class PlayerProfile : MonoBehaviour
         upperXPText.text = nextXPReward.ToString();
 
         // Calculate XP progress
-        float xpProgress = (float)(currentXP - previousXPReward) / (nextXPReward - previousXPReward);
+        float xpProgress = (currentXP - previousXPReward) / (nextXPReward - previousXPReward);
 
         // Update the XP bar (assuming XPBar is an Image component)
         XPBar.fillAmount = xpProgress;  // Update fill amount based on current XP progress
@@ -143,7 +143,6 @@ public class PlayerProfile : MonoBehaviour
             yield break;
         }
 
-        empty ScorePost = new empty();
         WWWForm form = new WWWForm();
 
         // Make sure the username is not empty and is properly populated
