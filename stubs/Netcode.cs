@@ -29,13 +29,16 @@ namespace Unity.Netcode
             SceneManager = new NetworkSceneManager(this);
         }
 
+        private bool SecureRelay()
+        {
+            bool secure = GetComponent<UnityTransport>().RelayData?.IsSecure == true;
+            if (secure) Debug.LogError("[Netcode] No secure endpoint on this relay.");
+            return secure;
+        }
+
         public bool StartHost()
         {
-            if (GetComponent<UnityTransport>().RelayData?.IsSecure == true)
-            {
-                Debug.LogError("[Netcode] No secure endpoint on this relay.");
-                return false;
-            }
+            if (SecureRelay()) return false;
             IsServer = IsClient = true;
             hosts.Add(this);
             Debug.Log("[Netcode] Host started.");
@@ -45,9 +48,10 @@ namespace Unity.Netcode
 
         public bool StartClient()
         {
+            if (SecureRelay()) return false;
             var relay = GetComponent<UnityTransport>().RelayData;
             var host = hosts.FirstOrDefault(h => h != null && h.GetComponent<UnityTransport>().RelayData?.ConnectionData.SequenceEqual(relay.HostConnectionData) == true);
-            if (host == null || relay.IsSecure)
+            if (host == null)
             {
                 Debug.LogError("[Netcode] No host for this relay allocation.");
                 return false;
